@@ -17,7 +17,7 @@ namespace LanvoRo.About
             ElementSet elements)
         {
             var hwnd = uiapp.MainWindowHandle;
-            var aboutWindow = new AboutWindow();
+            var aboutWindow = new LicenseManager.AboutWindow();
             // Setting the Revit main window as owner keeps the dialog above Revit and centers it
             // there.
             new WindowInteropHelper(aboutWindow).Owner = hwnd;

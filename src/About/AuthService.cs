@@ -1,7 +1,8 @@
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.UI;
+using LanvoRo.LemonSqueezy;
 
-namespace LanvoRo.About;
+namespace LanvoRo.Auth;
 
 public class AuthService
 {
@@ -23,5 +24,10 @@ public class AuthService
         // With no active document, DocPath holds a readable placeholder instead of a path.
         if (uiapp.ActiveUIDocument?.Document != null) DocPath = uiapp.ActiveUIDocument.Document.PathName;
         else DocPath = "No Document Open";
+    }
+
+    public bool CheckLicenseAndLogin()
+    {
+        return CheckLocalLicense.CheckLicenseAndLogin();
     }
 }

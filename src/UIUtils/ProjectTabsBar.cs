@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using LanvoRo.TabColors;
+
+namespace LanvoRo.UIUtils
+{
+    /// <summary>
+    /// The bar under the ribbon with one button per project group; TabStyler fills it.
+    /// </summary>
+    public class ProjectTabsBar : WrapPanel
+    {
+        public void UpdateTabs(List<ProjectGroupInfo> groups, Action<ProjectGroupInfo> select, Action<ProjectGroupInfo> close)
+        {
+            Children.Clear();
+            foreach (var group in groups)
+            {
+                var textBrush = new SolidColorBrush(GetReadableTextColor(group.Color));
+
+                var closeBtn = new Button
+                {
+                    Content = "×",
+                    Foreground = textBrush,
+                    Background = Brushes.Transparent,
+                    BorderThickness = new Thickness(0),
+                    Padding = new Thickness(2, 0, 2, 0),
+                    Margin = new Thickness(6, 0, 0, 0)
+                };
+                closeBtn.Click += (_, e) =>
+                {
+                    // Handled, so the click does not bubble to the group button and select it too.
+                    e.Handled = true;
+                    close(group);
+                };
+
+                var content = new StackPanel { Orientation = Orientation.Horizontal };
+                content.Children.Add(new TextBlock { Text = group.DisplayName, VerticalAlignment = VerticalAlignment.Center });
+                content.Children.Add(closeBtn);
+
+                var tabBtn = new Button
+                {
+                    Content = content,
+                    ToolTip = group.GroupKey,
+                    Background = group.Color,
+                    Foreground = textBrush,
+                    BorderBrush = Brushes.Black,
+                    Padding = new Thickness(6, 1, 2, 1),
+                    Margin = new Thickness(1),
+                    FontWeight = group.IsActiveProject ? FontWeights.Bold : FontWeights.Normal,
+                    BorderThickness = new Thickness(group.IsActiveProject ? 2 : 1)
+                };
+                tabBtn.Click += (_, _) => select(group);
+
+                Children.Add(tabBtn);
+            }
+        }
+
+        /// <summary>
+        /// Same luma rule as TabStyler, so the bar's text matches the document tabs.
+        /// </summary>
+        private static Color GetReadableTextColor(Brush backgroundBrush)
+        {
+            if (backgroundBrush is SolidColorBrush scb)
+            {
+                Color color = scb.Color;
+                double luminance = (0.299 * color.R + 0.587 * color.G + 0.114 * color.B) / 255;
+                return luminance > 0.5 ? Colors.Black : Colors.White;
+            }
+            return Colors.Black;
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using System.Diagnostics;
+
+namespace LanvoRo.Update
+{
+    /// <summary>
+    /// Opens in the browser the page stored under a key of the version document (the ad redirect).
+    /// </summary>
+    public class Adsense
+    {
+        public Adsense(string key, string versionWeb)
+        {
+            // A missing key, a non-web address or any error opens nothing.
+            try
+            {
+                var url = CheckUpdate.ReadVersionDocument(versionWeb)[key]?.ToString();
+                if (!Uri.TryCreate(url, UriKind.Absolute, out var uri) ||
+                    (uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps)) return;
+
+                Process.Start(new ProcessStartInfo { FileName = uri.AbsoluteUri, UseShellExecute = true });
+            }
+            catch (Exception e)
+            {
+                Debug.WriteLine($"[LanvoRo Adsense]: {e.Message}");
+            }
+        }
+    }
+}

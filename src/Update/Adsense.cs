@@ -10,14 +10,13 @@ namespace LanvoRo.Update
     {
         public Adsense(string key, string versionWeb)
         {
-            // A missing key, a non-web address or any error opens nothing.
+            // A missing key or any error opens nothing.
             try
             {
                 var url = CheckUpdate.ReadVersionDocument(versionWeb)[key]?.ToString();
-                if (!Uri.TryCreate(url, UriKind.Absolute, out var uri) ||
-                    (uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps)) return;
+                if (string.IsNullOrEmpty(url)) return;
 
-                Process.Start(new ProcessStartInfo { FileName = uri.AbsoluteUri, UseShellExecute = true });
+                Process.Start(new ProcessStartInfo { FileName = url, UseShellExecute = true });
             }
             catch (Exception e)
             {

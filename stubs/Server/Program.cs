@@ -5,7 +5,7 @@ using System.Net;
 using System.Text;
 using System.Text.Json;
 
-namespace LanvoRo.StubServer;
+namespace LanvoRo.ServerStub;
 
 public static class Program
 {

@@ -17,7 +17,10 @@ namespace LanvoRo.UIUtils
             Children.Clear();
             foreach (var group in groups)
             {
-                var textBrush = new SolidColorBrush(GetReadableTextColor(group.Color));
+                // Same luma rule as the document tabs: black text on light colours, white on dark.
+                var textBrush = new SolidColorBrush(group.Color == null || NamedColorsCl.IsLightColor(group.Color.Color)
+                    ? Colors.Black
+                    : Colors.White);
 
                 var closeBtn = new Button
                 {
@@ -55,20 +58,6 @@ namespace LanvoRo.UIUtils
 
                 Children.Add(tabBtn);
             }
-        }
-
-        /// <summary>
-        /// Same luma rule as TabStyler, so the bar's text matches the document tabs.
-        /// </summary>
-        private static Color GetReadableTextColor(Brush backgroundBrush)
-        {
-            if (backgroundBrush is SolidColorBrush scb)
-            {
-                Color color = scb.Color;
-                double luminance = (0.299 * color.R + 0.587 * color.G + 0.114 * color.B) / 255;
-                return luminance > 0.5 ? Colors.Black : Colors.White;
-            }
-            return Colors.Black;
         }
     }
 }

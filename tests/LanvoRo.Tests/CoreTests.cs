@@ -28,6 +28,7 @@ public class CoreTests
     [InlineData("LanvoRo.LemonSqueezy.LicManagerLsCmd")]
     public void RibbonButtonClasses_AreCommandsOfTheDllRibbonAppNames(string className)
     {
+        TestEnv.NewHome();
         // RibbonApp points every button at DllFolder/AppName.dll.
         var config = AppConfig.Instance;
         var dll = Path.Combine(config.DllFolder, config.AppName + ".dll");

@@ -1,6 +1,7 @@
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.UI;
 using LanvoRo.LemonSqueezy;
+using LicenseManagerForRvt.Helpers;
 
 namespace LanvoRo.Auth;
 
@@ -28,6 +29,7 @@ public class AuthService
 
     public bool CheckLicenseAndLogin()
     {
-        return CheckLocalLicense.CheckLicenseAndLogin();
+        return CheckLocalLicense.CheckLicenseAndLogin()
+            || ReadLicHelper.ReadLanvoRoLic(AppConfig.Instance.Paths.DonateFilePath, out _).Item1;
     }
 }

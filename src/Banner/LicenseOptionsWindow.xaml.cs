@@ -31,10 +31,11 @@ namespace LanvoRo.Banner
                     FileName = "https://store.example/checkout/buy/YOUR_PRODUCT_ID?media=0",
                     UseShellExecute = true
                 });
-                // Closing the owner first also closes the window that opened these options; both
-                // go away once the browser starts.
-                Owner?.Close();
+                // This window closes first, then the window that opened these options, so each
+                // one's dialog ends; both go away once the browser starts.
+                Window owner = Owner;
                 Close();
+                owner?.Close();
             }
             catch (Exception)
             {
@@ -54,8 +55,9 @@ namespace LanvoRo.Banner
                 // after it appears.
                 LicenseManagerLs licenseManager = new LicenseManagerLs();
                 licenseManager.Show();
-                Owner?.Close();
+                Window owner = Owner;
                 Close();
+                owner?.Close();
             }
             catch (Exception)
             {

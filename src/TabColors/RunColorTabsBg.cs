@@ -6,7 +6,10 @@ namespace LanvoRo.TabColors;
 
 /// <summary>
 /// Keeps the tab colouring running in the background: a timer raises one external event about
-/// once a second, and the handler repaints only when the settings file or the tabs changed.
+/// once a second. While a document is open, each run re-reads the settings file if it changed,
+/// updates the project bar (its buttons are rebuilt only when the groups changed), sorts the tabs
+/// of each pane by group and, with colouring by title on, repaints them when the tab count, or
+/// with active-tab colouring the selected tab, changed.
 /// </summary>
 public static class RunColorTabsBg
 {

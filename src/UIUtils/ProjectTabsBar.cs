@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -12,8 +13,15 @@ namespace LanvoRo.UIUtils
     /// </summary>
     public class ProjectTabsBar : WrapPanel
     {
+        private List<ProjectGroupInfo>? _shownGroups;
+
         public void UpdateTabs(List<ProjectGroupInfo> groups, Action<ProjectGroupInfo> select, Action<ProjectGroupInfo> close)
         {
+            // Groups equal to the ones the buttons were built from leave the bar as it is, so a
+            // click or an open tooltip is not lost to a rebuild on every tick.
+            if (_shownGroups != null && _shownGroups.Count == groups.Count && _shownGroups.Zip(groups, SameGroup).All(same => same)) return;
+            _shownGroups = groups;
+
             Children.Clear();
             foreach (var group in groups)
             {
@@ -59,5 +67,10 @@ namespace LanvoRo.UIUtils
                 Children.Add(tabBtn);
             }
         }
+
+        private static bool SameGroup(ProjectGroupInfo shown, ProjectGroupInfo group) =>
+            shown.GroupKey == group.GroupKey && shown.DisplayName == group.DisplayName
+            && shown.Color?.Color == group.Color?.Color && shown.IsActiveProject == group.IsActiveProject
+            && shown.Docs.SequenceEqual(group.Docs);
     }
 }

@@ -105,8 +105,10 @@ public class BackgroundEventHandler : IExternalEventHandler
             // --- 2. SAFETY CHECK: Is a project actually open? ---
             if (app.Application.Documents.IsEmpty) return;
 
-            // Read JSON
+            // Read JSON; a changed read time means new settings, so every pane is repainted.
+            var lastReadTime = _lastReadTime;
             ReadJson();
+            var settingsReloaded = _lastReadTime != lastReadTime;
 
             // Panels are colored once per session; a later change of this setting in the file does
             // not undo or repeat it.
@@ -178,10 +180,10 @@ public class BackgroundEventHandler : IExternalEventHandler
                 if (!tabItems.Any()) continue;
 
                 var selectedTab = tabItems.FirstOrDefault(t => t.IsSelected);
-                // Change detection compares only the tab count, plus the selected tab when
-                // active-tab coloring is on; renaming a tab with the same count does not trigger a
-                // repaint.
-                var unchanged = tabItems.Count == _preTabCount;
+                // Change detection compares the tab count, plus the selected tab when active-tab
+                // coloring is on, and repaints after new settings are read; renaming a tab with the
+                // same count does not trigger a repaint.
+                var unchanged = tabItems.Count == _preTabCount && !settingsReloaded;
                 if (unchanged && ColorActiveTabBool && selectedTab != _preActiveTab)
                     unchanged = false;
 

@@ -3,6 +3,7 @@ using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
 using LanvoRo.Others;
 using LanvoRo.ThisApp;
+using LanvoRo.LanvoRoMessageBox;
 using System;
 using System.Linq;
 using System.Net.Http;
@@ -246,8 +247,8 @@ namespace LanvoRo.TabColors
 
         
         /// <summary>
-        /// Saves the settings to the configured path; any failure is swallowed, so a failed save is
-        /// not reported.
+        /// Saves the settings to the configured path, creating its folder if it is missing; a failed
+        /// save is shown to the user.
         /// </summary>
         public void WriteJson()
         {
@@ -270,11 +271,13 @@ namespace LanvoRo.TabColors
                 };
 
                 var json = JsonConvert.SerializeObject(colorTabsClass, Formatting.Indented);
+                Directory.CreateDirectory(Path.GetDirectoryName(AppConfig.Instance.Paths.TabColoring));
                 File.WriteAllText(AppConfig.Instance.Paths.TabColoring, json);
               
             }
-            catch (Exception) 
+            catch (Exception ex) 
             {
+                MyMsgBox.Show("The settings could not be saved: " + ex.Message, "LanvoRo Notification!", MessageBoxButton.OK, MessageBoxImage.None);
             }
         }
 

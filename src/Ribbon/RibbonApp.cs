@@ -88,17 +88,16 @@ namespace LanvoRo.Ribbon
         public static void CreateRibbonPanel(UIControlledApplication a)
         {
             var ribbonUtils = new RibbonUtils(); // Initialize RibbonUtils  
-            var ribbonPanelName = AppConfig.Instance.RibbonName;
-            string ribbonPanelMore = AppConfig.Instance.RibbonName;
+            var ribbonTabName = AppConfig.Instance.RibbonName;
             // Create the ribbon tab; it may already exist
-            try { a.CreateRibbonTab(ribbonPanelMore); } catch { /* tab already exists */ }
+            try { a.CreateRibbonTab(ribbonTabName); } catch { /* tab already exists */ }
 
             string ribbonPanelColors = "Color Tabs";
-            var panelColors = a.CreateRibbonPanel(ribbonPanelName, ribbonPanelColors);
+            var panelColors = a.CreateRibbonPanel(ribbonTabName, ribbonPanelColors);
             string dllPath = Path.Combine(AppConfig.Instance.DllFolder, AppConfig.Instance.AppName + ".dll");
 
 
-            var buttonData1 = ribbonUtils.CreatePushButtonData("ColorTab", 
+            var colorTabButtonData = ribbonUtils.CreatePushButtonData("ColorTab", 
                 "Color Tabs",
                 dllPath,
                 "LanvoRo.TabColors.ChangeTabsColorCommand",
@@ -106,16 +105,16 @@ namespace LanvoRo.Ribbon
                 "Color view tabs by project title",
                 AppConfig.Instance.HelperPath);
 
-            panelColors.AddItem(buttonData1);
+            panelColors.AddItem(colorTabButtonData);
 
             // Find or create the "About" panel in the ribbon tab
             string panelAboutName = TranslationManager.Translate("Panel_About", "About"); // This is used to create a panel for the About button
             // Reuses an About panel another add-in on the same tab may have created, since panel
             // names must be unique within a tab.
-            var aboutPanel = System.Linq.Enumerable.FirstOrDefault(a.GetRibbonPanels(ribbonPanelName), p => p.Name == panelAboutName);
+            var aboutPanel = System.Linq.Enumerable.FirstOrDefault(a.GetRibbonPanels(ribbonTabName), p => p.Name == panelAboutName);
             if (aboutPanel == null)
             {
-                aboutPanel = a.CreateRibbonPanel(ribbonPanelName, panelAboutName);
+                aboutPanel = a.CreateRibbonPanel(ribbonTabName, panelAboutName);
             }
 
             try
@@ -127,14 +126,14 @@ namespace LanvoRo.Ribbon
                     // Add the license manager button
                     var licenseButtonName="LanvoRo Pass";
                     var licenseManagerButtonEditTooltip = "Manage your LANVORO access pass.";
-                    var licenseButtonData = ribbonUtils.CreatePushButtonData("LanvoroLicense", licenseButtonName, dllPath, ribbonPanelName+".LemonSqueezy.LicManagerLsCmd", "LanvoRo_Logo_32.png", licenseManagerButtonEditTooltip, null);
+                    var licenseButtonData = ribbonUtils.CreatePushButtonData("LanvoroLicense", licenseButtonName, dllPath, ribbonTabName+".LemonSqueezy.LicManagerLsCmd", "LanvoRo_Logo_32.png", licenseManagerButtonEditTooltip, null);
                     aboutPanel.AddItem(licenseButtonData);
                 }
                 else
                 {
                     // Your button data
-                    PushButtonData buttonData5 = ribbonUtils.CreatePushButtonData("InformationLanvoRo5", "LanvoRo", dllPath, "LanvoRo.About.AboutWindowCmd", "AboutMe32x32.png", TranslationManager.Translate("Panel_About", "About"), null);
-                    aboutPanel.AddItem(buttonData5);
+                    PushButtonData aboutButtonData = ribbonUtils.CreatePushButtonData("InformationLanvoRo5", "LanvoRo", dllPath, "LanvoRo.About.AboutWindowCmd", "AboutMe32x32.png", TranslationManager.Translate("Panel_About", "About"), null);
+                    aboutPanel.AddItem(aboutButtonData);
                 }
             }
             catch (Exception)

@@ -114,8 +114,7 @@ public class BackgroundEventHandler : IExternalEventHandler
             // not undo or repeat it.
             if (ColorMenuTabPanels && !_isMenuColored)
             {
-                var ct = new ColorizeCurrentTabPanels();
-                ct.ColorizeTabPanels(false);
+                new ColorizeCurrentTabPanels().ColorizeTabPanels(false);
                 _isMenuColored = true;
             }
 
@@ -123,8 +122,7 @@ public class BackgroundEventHandler : IExternalEventHandler
             // sorting and coloring are skipped.
             if (!ColorTabByTitle && !GenerateProjectTabs)
             {
-                var s = new TabStyler(_tabHeight, _tabFontSize, _tabTitleColor, _bgActiveTabColor, _fgActiveTabColor, ColorActiveTabBool, _allColors);
-                s.UpdateProjectTabs(false);
+                new TabStyler(_tabHeight, _tabFontSize, _tabTitleColor, _bgActiveTabColor, _fgActiveTabColor, ColorActiveTabBool, _allColors).UpdateProjectTabs(false);
                 
                 return;
             }

@@ -111,15 +111,13 @@ namespace LanvoRo.TabColors
 
             if (SelectedMenuTabs != null && SelectedMenuTabs.Any())
             {
-                ColorizeCurrentTabPanels ccp = new ColorizeCurrentTabPanels();
-                ccp.ColorizeTabPanels(true);
+                new ColorizeCurrentTabPanels().ColorizeTabPanels(true);
             }
             // With both title colouring and project tabs off, the styler still runs once with
             // grouping disabled, and the method returns before any reordering.
             if (!ColorTabByTitle && !GenerateProjectTabs)
             {
-                TabStyler styler2= new TabStyler(TabHeight, TabFontSize ,TabTitleColor, BgColorActiveTab, FgColorActiveTab, ColorActiveTabBool, AllColors);
-                styler2.UpdateProjectTabs(false);
+                new TabStyler(TabHeight, TabFontSize ,TabTitleColor, BgColorActiveTab, FgColorActiveTab, ColorActiveTabBool, AllColors).UpdateProjectTabs(false);
                 return;
             }
 

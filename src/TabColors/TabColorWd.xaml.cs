@@ -10,9 +10,9 @@ namespace LanvoRo.TabColors;
 
 public partial class TabColorWd
 {
-    private readonly FastRunColorTab _frct;
+    private readonly FastRunColorTab _fastRunColorTab;
 
-    public TabColorWd(FastRunColorTab frct)
+    public TabColorWd(FastRunColorTab fastRunColorTab)
     {
         InitializeComponent();
 
@@ -21,15 +21,15 @@ public partial class TabColorWd
 
         // Assigned before the scope radio buttons are set below, so their Checked handlers write
         // into this object rather than skipping it.
-        _frct = frct;
-        DataContext = frct;
+        _fastRunColorTab = fastRunColorTab;
+        DataContext = fastRunColorTab;
 
         // TabColoring is this window's own x:Name, so this replaces the XAML title with one
         // carrying the version.
         TabColoring.Title = "Tab Coloring - V" + AppConfig.AssemVersion;
 
         // Restore tab coloring scope state
-        if (_frct.ColorAllMenuTabs)
+        if (_fastRunColorTab.ColorAllMenuTabs)
             AllMenuTabsRb.IsChecked = true;
         else
             CustomizeTabsRb.IsChecked = true;
@@ -42,13 +42,13 @@ public partial class TabColorWd
     /// </summary>
     private void UpdateSelectedTabsText()
     {
-        if (_frct.ColorAllMenuTabs)
+        if (_fastRunColorTab.ColorAllMenuTabs)
         {
             SelectedTabsText.Text = "All Menu Tabs";
         }
-        else if (_frct.SelectedMenuTabs != null && _frct.SelectedMenuTabs.Any())
+        else if (_fastRunColorTab.SelectedMenuTabs != null && _fastRunColorTab.SelectedMenuTabs.Any())
         {
-            SelectedTabsText.Text = string.Join(", ", _frct.SelectedMenuTabs);
+            SelectedTabsText.Text = string.Join(", ", _fastRunColorTab.SelectedMenuTabs);
         }
         else
         {
@@ -58,21 +58,21 @@ public partial class TabColorWd
 
     private void AllMenuTabsRb_Checked(object sender, RoutedEventArgs e)
     {
-        // Guards against the handler running while _frct is still unassigned.
-        if (_frct != null)
-            _frct.ColorAllMenuTabs = true;
+        // Guards against the handler running while _fastRunColorTab is still unassigned.
+        if (_fastRunColorTab != null)
+            _fastRunColorTab.ColorAllMenuTabs = true;
     }
 
     private void CustomizeTabsRb_Checked(object sender, RoutedEventArgs e)
     {
-        if (_frct != null)
-            _frct.ColorAllMenuTabs = false;
+        if (_fastRunColorTab != null)
+            _fastRunColorTab.ColorAllMenuTabs = false;
     }
 
     private void SelectTabsBtn_Click(object sender, RoutedEventArgs e)
     {
         // Open the SelectMenuTabsWd window
-        var selectWd = new SelectMenuTabsWd(_frct.SelectedMenuTabs)
+        var selectWd = new SelectMenuTabsWd(_fastRunColorTab.SelectedMenuTabs)
         {
             Owner = this
         };
@@ -80,7 +80,7 @@ public partial class TabColorWd
         if (selectWd.ShowDialog() == true)
         {
             // Only a confirmed dialog replaces the list; cancelling keeps the previous selection.
-            _frct.SelectedMenuTabs = selectWd.SelectedTabs;
+            _fastRunColorTab.SelectedMenuTabs = selectWd.SelectedTabs;
             // Update UI to show customize mode is active
             CustomizeTabsRb.IsChecked = true;
             UpdateSelectedTabsText();
@@ -91,10 +91,10 @@ public partial class TabColorWd
     {
         // Order matters: colors are regenerated before saving, so the file matches what
         // RunColoringTab applies, and the window closes only after both.
-        _frct.RegenerateColors();
-        _frct.WriteJson();
+        _fastRunColorTab.RegenerateColors();
+        _fastRunColorTab.WriteJson();
         
-        _frct.RunColoringTab();
+        _fastRunColorTab.RunColoringTab();
         
         Close();
     }
@@ -108,13 +108,13 @@ public partial class TabColorWd
         
         // Each chained assignment sets the model and the control together, so the window shows the
         // reset values at once.
-        ColorTabByTitleBool.IsChecked = _frct.ColorTabByTitle = true;
-        ColorActiveTabCt.IsChecked = _frct.ColorActiveTabBool = false;
-        GenerateProjectTabsCt.IsChecked = _frct.GenerateProjectTabs = true;
+        ColorTabByTitleBool.IsChecked = _fastRunColorTab.ColorTabByTitle = true;
+        ColorActiveTabCt.IsChecked = _fastRunColorTab.ColorActiveTabBool = false;
+        GenerateProjectTabsCt.IsChecked = _fastRunColorTab.GenerateProjectTabs = true;
         // Both defaults lie inside the slider ranges (height 10 to 40, font 6 to 24), so the
         // sliders will not clamp them.
-        TabHeightCtrl.Value = _frct.TabHeight = 20;
-        TabFontCtrl.Value = _frct.TabFontSize = 12;
+        TabHeightCtrl.Value = _fastRunColorTab.TabHeight = 20;
+        TabFontCtrl.Value = _fastRunColorTab.TabFontSize = 12;
 
         // The palette and title color follow Revit's theme, so reset titles stay readable: white
         // on the dark palette, black on the pastel one.
@@ -122,42 +122,42 @@ public partial class TabColorWd
         
         if (isDarkMode)
         {
-            Color1Ct.Background = _frct.Color1 = DarkThemePalette.AllColors[0];
-            Color2Ct.Background = _frct.Color2 = DarkThemePalette.AllColors[1];
-            Color3Ct.Background = _frct.Color3 = DarkThemePalette.AllColors[2];
-            Color4Ct.Background = _frct.Color4 = DarkThemePalette.AllColors[3];
-            Color5Ct.Background = _frct.Color5 = DarkThemePalette.AllColors[4];
-            Color6Ct.Background = _frct.Color6 = DarkThemePalette.AllColors[5];
-            Color7Ct.Background = _frct.Color7 = DarkThemePalette.AllColors[6];
-            TabTitleColorCt.Background = _frct.TabTitleColor = new SolidColorBrush(Colors.White);
+            Color1Ct.Background = _fastRunColorTab.Color1 = DarkThemePalette.AllColors[0];
+            Color2Ct.Background = _fastRunColorTab.Color2 = DarkThemePalette.AllColors[1];
+            Color3Ct.Background = _fastRunColorTab.Color3 = DarkThemePalette.AllColors[2];
+            Color4Ct.Background = _fastRunColorTab.Color4 = DarkThemePalette.AllColors[3];
+            Color5Ct.Background = _fastRunColorTab.Color5 = DarkThemePalette.AllColors[4];
+            Color6Ct.Background = _fastRunColorTab.Color6 = DarkThemePalette.AllColors[5];
+            Color7Ct.Background = _fastRunColorTab.Color7 = DarkThemePalette.AllColors[6];
+            TabTitleColorCt.Background = _fastRunColorTab.TabTitleColor = new SolidColorBrush(Colors.White);
         }
         else
         {
-            Color1Ct.Background = _frct.Color1 = PastelRainbowPalette.AllColors[0];
-            Color2Ct.Background = _frct.Color2 = PastelRainbowPalette.AllColors[1];
-            Color3Ct.Background = _frct.Color3 = PastelRainbowPalette.AllColors[2];
-            Color4Ct.Background = _frct.Color4 = PastelRainbowPalette.AllColors[3];
-            Color5Ct.Background = _frct.Color5 = PastelRainbowPalette.AllColors[4];
-            Color6Ct.Background = _frct.Color6 = PastelRainbowPalette.AllColors[5];
-            Color7Ct.Background = _frct.Color7 = PastelRainbowPalette.AllColors[6];
-            TabTitleColorCt.Background = _frct.TabTitleColor = new SolidColorBrush(Colors.Black);
+            Color1Ct.Background = _fastRunColorTab.Color1 = PastelRainbowPalette.AllColors[0];
+            Color2Ct.Background = _fastRunColorTab.Color2 = PastelRainbowPalette.AllColors[1];
+            Color3Ct.Background = _fastRunColorTab.Color3 = PastelRainbowPalette.AllColors[2];
+            Color4Ct.Background = _fastRunColorTab.Color4 = PastelRainbowPalette.AllColors[3];
+            Color5Ct.Background = _fastRunColorTab.Color5 = PastelRainbowPalette.AllColors[4];
+            Color6Ct.Background = _fastRunColorTab.Color6 = PastelRainbowPalette.AllColors[5];
+            Color7Ct.Background = _fastRunColorTab.Color7 = PastelRainbowPalette.AllColors[6];
+            TabTitleColorCt.Background = _fastRunColorTab.TabTitleColor = new SolidColorBrush(Colors.Black);
         }
 
-        BgColorActiveTabTb.Background = _frct.BgColorActiveTab = new SolidColorBrush(Colors.White);
+        BgColorActiveTabTb.Background = _fastRunColorTab.BgColorActiveTab = new SolidColorBrush(Colors.White);
 
-        FgColorActiveTabTb.Background = _frct.FgColorActiveTab = new SolidColorBrush(Colors.Black);
+        FgColorActiveTabTb.Background = _fastRunColorTab.FgColorActiveTab = new SolidColorBrush(Colors.Black);
 
         // Reset tab coloring scope to default (all tabs)
-        _frct.ColorAllMenuTabs = true;
+        _fastRunColorTab.ColorAllMenuTabs = true;
         // The custom list is kept non-empty, so switching to Customize Tabs later starts from one
         // tab instead of "None".
-        _frct.SelectedMenuTabs = ["LanvoRo"]; // Reset to LanvoRo tab only
+        _fastRunColorTab.SelectedMenuTabs = ["LanvoRo"]; // Reset to LanvoRo tab only
         AllMenuTabsRb.IsChecked = true;
         UpdateSelectedTabsText();
 
         // Regenerates after all colors are replaced, so the derived colors match the reset
         // palette.
-        _frct.RegenerateColors();
+        _fastRunColorTab.RegenerateColors();
     }
 
     /// <summary>
@@ -188,16 +188,16 @@ public partial class TabColorWd
 
         switch (name)
         {
-            case "1": Color1Ct.Background = _frct.Color1 = selectedColor; break;
-            case "2": Color2Ct.Background = _frct.Color2 = selectedColor; break;
-            case "3": Color3Ct.Background = _frct.Color3 = selectedColor; break;
-            case "4": Color4Ct.Background = _frct.Color4 = selectedColor; break;
-            case "5": Color5Ct.Background = _frct.Color5 = selectedColor; break;
-            case "6": Color6Ct.Background = _frct.Color6 = selectedColor; break;
-            case "7": Color7Ct.Background = _frct.Color7 = selectedColor; break;
-            case "Title": TabTitleColorCt.Background = _frct.TabTitleColor = selectedColor; break;
-            case "ActiveBg": BgColorActiveTabTb.Background = _frct.BgColorActiveTab = selectedColor; break;
-            case "ActiveTitle": FgColorActiveTabTb.Background = _frct.FgColorActiveTab = selectedColor; break;
+            case "1": Color1Ct.Background = _fastRunColorTab.Color1 = selectedColor; break;
+            case "2": Color2Ct.Background = _fastRunColorTab.Color2 = selectedColor; break;
+            case "3": Color3Ct.Background = _fastRunColorTab.Color3 = selectedColor; break;
+            case "4": Color4Ct.Background = _fastRunColorTab.Color4 = selectedColor; break;
+            case "5": Color5Ct.Background = _fastRunColorTab.Color5 = selectedColor; break;
+            case "6": Color6Ct.Background = _fastRunColorTab.Color6 = selectedColor; break;
+            case "7": Color7Ct.Background = _fastRunColorTab.Color7 = selectedColor; break;
+            case "Title": TabTitleColorCt.Background = _fastRunColorTab.TabTitleColor = selectedColor; break;
+            case "ActiveBg": BgColorActiveTabTb.Background = _fastRunColorTab.BgColorActiveTab = selectedColor; break;
+            case "ActiveTitle": FgColorActiveTabTb.Background = _fastRunColorTab.FgColorActiveTab = selectedColor; break;
         }
     }
 

@@ -56,7 +56,7 @@ namespace LanvoRo.LicenseManager
             {
                 // Only a valid licence opens the panels here. ReadDonateLic opens them itself for
                 // an invalid licence that still has data.
-                borderStatus.Visibility = LicenseIfo.Visibility = Visibility.Visible;
+                borderStatus.Visibility = LicenseInfoPanel.Visibility = Visibility.Visible;
             }
         }
 
@@ -167,7 +167,7 @@ namespace LanvoRo.LicenseManager
 
             // This runs whatever the outcome, so the licence panel appears even after a failed
             // activation, showing any data loaded earlier.
-            LicenseIfo.Visibility = Visibility.Visible;
+            LicenseInfoPanel.Visibility = Visibility.Visible;
         }
 
         /// <summary>
@@ -243,7 +243,7 @@ namespace LanvoRo.LicenseManager
             {
                 if (liceInfo != null)
                 {
-                    borderStatus.Visibility = LicenseIfo.Visibility = Visibility.Visible;
+                    borderStatus.Visibility = LicenseInfoPanel.Visibility = Visibility.Visible;
                     ShowLicenseInfo(liceInfo);
                     return false;
                 }
@@ -354,20 +354,20 @@ namespace LanvoRo.LicenseManager
 
         private void BtnManage_Click(object sender, RoutedEventArgs e)
         {
-            var mWd = new ValidationWd();
-            mWd.Owner = this;
+            var validationWd = new ValidationWd();
+            validationWd.Owner = this;
 
             // Prefers the last licence key shown over whatever is typed in the box.
             if (string.IsNullOrEmpty(_licenseKey))
             {
-                mWd.txtLicenseKey.Text = txtLicenseKey.Text;
+                validationWd.txtLicenseKey.Text = txtLicenseKey.Text;
             }
             else
             {
-                mWd.txtLicenseKey.Text = _licenseKey;
+                validationWd.txtLicenseKey.Text = _licenseKey;
             }
 
-            mWd.ShowDialog();
+            validationWd.ShowDialog();
             // Rerun after the modal Manage window closes, without awaiting, so changes made there
             // appear once the check finishes.
             CheckLicBg();

@@ -59,8 +59,8 @@ public partial class ValidationWd : Window
         gbLog.Header = TranslationManager.Translate("GroupBox_ServerResponseLog", "Server Response Log (JSON)");
 
         // Columns
-        colProp1.Header = TranslationManager.Translate("Col_Property", "Property");
-        colVal1.Header = TranslationManager.Translate("Col_Value", "Value");
+        colProperty.Header = TranslationManager.Translate("Col_Property", "Property");
+        colValue.Header = TranslationManager.Translate("Col_Value", "Value");
         colPcId.Header = TranslationManager.Translate("Col_PcId", "PC ID");
         colIpAddress.Header = TranslationManager.Translate("Col_IpAddress", "IP Address");
         colStatus.Header = TranslationManager.Translate("Col_Status", "Status");
@@ -409,8 +409,8 @@ public partial class ValidationWd : Window
             {
                 txtStatus.Text = TranslationManager.Translate("Msg_DeactivatingStatus", "🔄 Deactivating...");
                 var response = await _client.GetAsync(url);
-                var result2 = await response.Content.ReadAsStringAsync();
-                txtLog.Text = result2;
+                var responseText = await response.Content.ReadAsStringAsync();
+                txtLog.Text = responseText;
 
                 if (response.IsSuccessStatusCode)
                 {
@@ -440,7 +440,7 @@ public partial class ValidationWd : Window
                 {
                     // The token is included in the fallback message so the user can tell which row
                     // failed.
-                    txtStatus.Text = ExtractErrorMessage(result2, $"❌ Failed to deactivate token {token}.");
+                    txtStatus.Text = ExtractErrorMessage(responseText, $"❌ Failed to deactivate token {token}.");
                 }
             }
             catch (Exception ex)
@@ -483,8 +483,8 @@ public partial class ValidationWd : Window
             {
                 txtStatus.Text = "🔄 Reactivating...";
                 var response = await _client.GetAsync(url);
-                var result2 = await response.Content.ReadAsStringAsync();
-                txtLog.Text = result2;
+                var responseText = await response.Content.ReadAsStringAsync();
+                txtLog.Text = responseText;
 
                 if (response.IsSuccessStatusCode)
                 {
@@ -509,7 +509,7 @@ public partial class ValidationWd : Window
                 }
                 else
                 {
-                    txtStatus.Text = ExtractErrorMessage(result2, "❌ Failed to refresh license info.");
+                    txtStatus.Text = ExtractErrorMessage(responseText, "❌ Failed to refresh license info.");
                 }
             }
             catch (Exception ex)
